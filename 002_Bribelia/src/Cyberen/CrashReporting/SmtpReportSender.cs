@@ -1,0 +1,70 @@
+using System;
+using System.Net;
+using System.Net.Mail;
+
+namespace Cyberen.CrashReporting
+{
+    /// <summary>
+    /// Sends a crash report notice by mail; the message carries only a subject with the report id
+    /// and assembly name.
+    /// </summary>
+    public class SmtpReportSender : IReportSender
+    {
+        SmtpClient SmtpClient;
+        string SenderAddress;
+        string ReceipientAddress;
+
+        /// <summary>
+        /// A port of 0 picks 465 with SSL or 25 without, e.g. ssl=true gives 465.
+        /// </summary>
+        public SmtpReportSender(string senderAddress, string receipientAddress, IPAddress serverAddress, ushort port = 0, bool ssl = false, string username = null, string password = null)
+            : this(senderAddress, receipientAddress, new IPEndPoint(serverAddress, port == 0 ? (ssl ? 465 : 25) : port), ssl, username, password)
+        {
+        }
+
+        public SmtpReportSender(string senderAddress, string receipientAddress, string hostname, ushort port = 0, bool ssl = false, string username = null, string password = null)
+        {
+            // Same default port rule as the IP address overload: 0 becomes 465 with SSL, 25
+            // otherwise.
+            if(port == 0)
+                port = (ushort)(ssl ? 465 : 25);
+
+            SmtpClient = new SmtpClient(hostname, port);
+            // Credentials are set only when a username is given; a null password becomes an empty
+            // string.
+            if (!String.IsNullOrEmpty(username))
+                SmtpClient.Credentials = new NetworkCredential(username, password ?? "");
+            SmtpClient.EnableSsl = ssl;
+
+            SenderAddress = senderAddress;
+            ReceipientAddress = receipientAddress;
+        }
+
+        public SmtpReportSender(string senderAddress, string receipientAddress, IPEndPoint serverEndPoint, bool ssl = false, string username = null, string password = null)
+        {
+            SmtpClient = new SmtpClient(serverEndPoint.Address.ToString(), serverEndPoint.Port);
+            if (!String.IsNullOrEmpty(username))
+                SmtpClient.Credentials = new NetworkCredential(username, password ?? "");
+            SmtpClient.EnableSsl = ssl;
+            
+            SenderAddress = senderAddress;
+            ReceipientAddress = receipientAddress;
+        }
+
+        public bool SendReport(CrashReport report)
+        {
+            var message = new MailMessage(SenderAddress, ReceipientAddress)
+            {
+                Subject = String.Format("BugReport {0} for {1}", report.ReportId, report.Assembly.FullName)
+            };
+            
+            try {
+                // Any send failure is reported as false instead of being thrown.
+                SmtpClient.Send(message);
+                return true;
+            } catch {
+                return false;
+            }
+        }
+    }
+}
