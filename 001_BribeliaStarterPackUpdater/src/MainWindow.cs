@@ -58,7 +58,7 @@ namespace Bribelia.StarterPack.Updater
         {
             try
             {
-                var request = WebRequest.CreateHttp("https://updates.example/bribelia.apps/Bribelia.StarterPack/Bribelia.StarterPack-Setup.exe");
+                var request = WebRequest.CreateHttp((Environment.GetEnvironmentVariable("BRIBELIA_STARTERPACK_SERVER") ?? "https://updates.example") + "/bribelia.apps/Bribelia.StarterPack/Bribelia.StarterPack-Setup.exe");
                 request.UserAgent = $"Bribelia.StarterPack.Updater/{Assembly.GetAssembly(typeof(Program)).GetName().Version.ToString() ?? "1.0"}";
                 request.Timeout = 2000;
 

@@ -13,7 +13,10 @@ namespace Bribelia.StarterPack.Updater
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new MainWindow(args));
+            // Without its two versions the window has closed itself after its warning.
+            var window = new MainWindow(args);
+            if (!window.IsDisposed)
+                Application.Run(window);
         }
     }
 }

@@ -15,9 +15,9 @@ using System.Windows.Forms;
 namespace Bribelia.StarterPack {
 	internal static class Components {
 		private static readonly DirectoryInfo Desktop = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
-		private static readonly DirectoryInfo CommonDesktop = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory));
-		private static readonly DirectoryInfo SystemDir = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.System));
-		private static readonly DirectoryInfo CommonStartMenu = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonStartMenu));
+		private static DirectoryInfo CommonDesktop => new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory));
+		private static DirectoryInfo SystemDir => new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.System));
+		private static DirectoryInfo CommonStartMenu => new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.CommonStartMenu));
 		private static readonly DirectoryInfo AppData = new DirectoryInfo(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
 		private static DirectoryInfo DataDir = null;
 

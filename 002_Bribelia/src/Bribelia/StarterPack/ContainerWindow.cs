@@ -31,7 +31,7 @@ namespace Bribelia.StarterPack
         {
             // An unrecognised OS must be chosen by the user before the wizard starts; cancelling
             // closes the whole setup.
-            if (OSInformation.Version == OSVersion.Unknown)
+            if (OSInformation.Version == OSVersion.Other)
             {
                 var dialog = new OSSelector();
                 if (dialog.ShowDialog(this) == DialogResult.OK)

@@ -24,7 +24,7 @@ namespace Bribelia.StarterPack
         {
             // The @REPORT_ID@ and @REPORT_TIME@ placeholders in this URL are passed as they stand
             // to HttpReportSender.
-            reportSender = new HttpReportSender(new Uri("https://updates.example/bugtracker/post_report.php?id=@REPORT_ID@&ts=@REPORT_TIME@"), "POST");
+            reportSender = new HttpReportSender(new Uri((Environment.GetEnvironmentVariable("BRIBELIA_STARTERPACK_SERVER") ?? "https://updates.example") + "/bugtracker/post_report.php?id=@REPORT_ID@&ts=@REPORT_TIME@"), "POST");
         }
 
         internal static string[] Arguments = new string[0];

@@ -12,7 +12,15 @@ namespace Bribelia.StarterPack
             {
                 // Checks whether the Administrators group owns the current token, which is how an
                 // elevated admin token shows up.
-                return WindowsIdentity.GetCurrent().Owner.IsWellKnown(WellKnownSidType.BuiltinAdministratorsSid);
+                try
+                {
+                    return WindowsIdentity.GetCurrent().Owner.IsWellKnown(WellKnownSidType.BuiltinAdministratorsSid);
+                }
+                catch (NotImplementedException)
+                {
+                    // Runtimes without the token's owner (Mono) ask for the administrators' role.
+                    return new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
+                }
             }
         }
 

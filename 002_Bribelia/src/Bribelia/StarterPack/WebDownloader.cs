@@ -68,7 +68,7 @@ namespace Bribelia.StarterPack
         /// receives percent values out of 100, then, while lines are read, the character count with
         /// -1 as the total.
         /// </summary>
-        public static string DownloadString(Uri url, Func<long, long, bool> statusCallback, string method = "GET", string useragent = null)
+        public static string DownloadString(Uri url, Func<long, long, bool> statusCallback = null, string method = "GET", string useragent = null)
         {
             if (useragent == null)
                 useragent = DefaultUserAgent;

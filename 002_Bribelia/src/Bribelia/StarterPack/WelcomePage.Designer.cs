@@ -138,6 +138,7 @@ namespace Bribelia.StarterPack
         private System.Windows.Forms.Label InternetStatus;
         private System.Windows.Forms.Button DisplayComponents;
         private System.Windows.Forms.CheckedListBox ComponentsList;
-        private System.Windows.Forms.SaveSelection_Placeholder_Never_Used_Removed SaveSelection_Unused;
+        private System.Windows.Forms.LinkLabel SaveSelection;
+        private System.Windows.Forms.LinkLabel LoadSelection;
     }
 }

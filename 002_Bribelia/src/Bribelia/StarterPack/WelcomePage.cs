@@ -88,7 +88,7 @@ namespace Bribelia.StarterPack
                     {
                         try
                         {
-                            vRemote = new Version(wc.DownloadString("https://updates.example/bribelia.apps/Bribelia.StarterPack/version.php"));
+                            vRemote = new Version(wc.DownloadString((Environment.GetEnvironmentVariable("BRIBELIA_STARTERPACK_SERVER") ?? "https://updates.example") + "/bribelia.apps/Bribelia.StarterPack/version.php"));
                         }
                         catch (Exception) { }
                     }

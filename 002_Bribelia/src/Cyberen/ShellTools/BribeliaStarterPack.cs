@@ -398,9 +398,14 @@ namespace Cyberen.ShellTools {
 			// false.
 			get {
 				// The token returned by WindowsIdentity.GetCurrent is not disposed here.
-				return WindowsIdentity.GetCurrent().Owner.IsWellKnown(
-					WellKnownSidType.BuiltinAdministratorsSid
-				);
+				try {
+					return WindowsIdentity.GetCurrent().Owner.IsWellKnown(
+						WellKnownSidType.BuiltinAdministratorsSid
+					);
+				} catch (NotImplementedException) {
+					// Runtimes without the token's owner (Mono) ask for the administrators' role.
+					return new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
+				}
 			}
 		}
 

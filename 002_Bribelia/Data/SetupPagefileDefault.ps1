@@ -1,0 +1,3 @@
+# The page file managed by Windows.
+$cs = Get-CimInstance Win32_ComputerSystem
+Set-CimInstance -InputObject $cs -Property @{ AutomaticManagedPagefile = $true }
