@@ -55,7 +55,9 @@ namespace Cyberen.CrashReporting
         {
             var message = new MailMessage(SenderAddress, ReceipientAddress)
             {
-                Subject = String.Format("BugReport {0} for {1}", report.ReportId, report.Assembly.FullName)
+                Subject = String.Format("BugReport {0} for {1}", report.ReportId, report.Assembly.FullName),
+                // An empty body, as Mono's SmtpClient cannot send a message without one.
+                Body = ""
             };
             
             try {
