@@ -164,7 +164,7 @@ namespace Bribelia.StarterPack.Tests
             var ran = new List<string>();
             InstallationPage page = null;
             using (new ComponentsReplaced(
-                ("Erste", ComponentType.Mandatory, false, p => { ran.Add("Erste"); page.Abort(); }),
+                ("Erste", ComponentType.Mandatory, false, p => { ran.Add("Erste"); Assert.True(p(0, -1)); page.Abort(); Assert.False(p(1, 1)); }),
                 ("Zweite", ComponentType.Mandatory, false, p => ran.Add("Zweite"))))
             {
                 Assert.Equal("Aborted", RunInstallation(started => page = started, out _, out var shown));

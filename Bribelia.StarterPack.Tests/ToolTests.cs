@@ -79,6 +79,49 @@ namespace Bribelia.StarterPack.Tests
         }
 
         [Fact]
+        public void CrashDialog_SendInteractive_SendsWithNotesOnSend_NothingOnClose()
+        {
+            using (var server = new TestServer().Route("/post_report.php", ""))
+            {
+                var sender = new HttpReportSender(new Uri(server.Url + "/post_report.php"));
+                bool Answer(Action<CrashReportDialog> answer, CrashReport report)
+                {
+                    bool sent = false;
+                    var thread = new Thread(() =>
+                    {
+                        var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                        timer.Tick += (s, e) =>
+                        {
+                            var dialog = System.Windows.Forms.Application.OpenForms.OfType<CrashReportDialog>().FirstOrDefault();
+                            if (dialog == null)
+                                return;
+                            timer.Stop();
+                            answer(dialog);
+                        };
+                        timer.Start();
+                        sent = report.SendInteractive(sender);
+                    });
+                    thread.SetApartmentState(ApartmentState.STA);
+                    thread.Start();
+                    Assert.True(thread.Join(30000));
+                    return sent;
+                }
+
+                var first = new CrashReport(new Exception("Testfehler"));
+                Assert.True(Answer(dialog =>
+                {
+                    Find<System.Windows.Forms.TextBox>(dialog, "ExtraMessage").Text = "Beim Klicken";
+                    Find<System.Windows.Forms.Button>(dialog, "SendReport").PerformClick();
+                }, first));
+                server.Requests.TryDequeue(out var request);
+                Assert.Contains("<Message>Beim Klicken</Message>", request.Item3);
+
+                Assert.False(Answer(dialog => dialog.Close(), new CrashReport(new Exception("Testfehler"))));
+                Assert.Empty(server.Requests);
+            }
+        }
+
+        [Fact]
         public void HttpReportSender_PostsReport_TrueOn200_FalseOnErrorAndUnknownMethod()
         {
             var report = new CrashReport(new Exception("Testfehler"));
@@ -89,6 +132,11 @@ namespace Bribelia.StarterPack.Tests
                 Assert.Equal("POST", request.Item1);
                 Assert.Contains($"id={report.ReportId}&ts={report.Timestamp:yyyy-MM-dd}T", request.Item2);
                 Assert.Contains(report.ReportId.ToString(), request.Item3);
+
+                Assert.True(new HttpReportSender(new Uri(server.Url + "/post_report.php?c=@REPORT_CONTENT@"), "GET").SendReport(report));
+                server.Requests.TryDequeue(out request);
+                Assert.Equal("GET", request.Item1);
+                Assert.Contains(report.ReportId.ToString(), Uri.UnescapeDataString(request.Item2));
 
                 Assert.False(new HttpReportSender(new Uri(server.Url + "/broken.php")).SendReport(report));
                 Assert.False(new HttpReportSender(new Uri(server.Url + "/post_report.php"), "PUT").SendReport(report));
@@ -164,6 +212,27 @@ namespace Bribelia.StarterPack.Tests
                 Assert.Equal("https://example.org/releases/tag/v1", entry.Links[0].Url.ToString());
                 Assert.Equal("", entry.Links[1].Rel);
                 Assert.Equal("about:blank", entry.Links[1].Url.ToString());
+            }
+        }
+
+        [Fact]
+        public void UpdateHandOff_RuleBehindTheModalPrompt_SetupCarriesUpdaterAndData()
+        {
+            var setup = typeof(WelcomePage).Assembly;
+            using (var updater = setup.GetManifestResourceStream("Bribelia.StarterPack.Bribelia.StarterPack.Updater.exe"))
+            using (var copy = new MemoryStream())
+            {
+                updater.CopyTo(copy);
+                var name = System.Reflection.Assembly.Load(copy.ToArray()).GetName();
+                Assert.Equal("Bribelia.StarterPack.Updater", name.Name);
+                Assert.Equal(setup.GetName().Version, name.Version);
+            }
+            using (var data = new System.IO.Compression.ZipArchive(setup.GetManifestResourceStream("Bribelia.StarterPack.Data.Zip")))
+            {
+                var names = data.Entries.Select(e => e.FullName.Replace('\\', '/')).ToArray();
+                Assert.Contains("RegistryFixes_W10-CU.reg", names);
+                Assert.Contains("debloat-appx.lst", names);
+                Assert.Contains("firefox/distribution/policies.json", names);
             }
         }
 
