@@ -125,7 +125,7 @@ namespace Bribelia.StarterPack.Tests
         public void HttpReportSender_PostsReport_TrueOn200_FalseOnErrorAndUnknownMethod()
         {
             var report = new CrashReport(new Exception("Testfehler"));
-            using (var server = new TestServer().Route("/post_report.php", "").Route("/broken.php", "", 500))
+            using (var server = new TestServer().Route("/post_report.php", "").Route("/broken.php", "", 500).Route("/created.php", "", 201))
             {
                 Assert.True(new HttpReportSender(new Uri(server.Url + "/post_report.php?id=@REPORT_ID@&ts=@REPORT_TIME@")).SendReport(report));
                 server.Requests.TryDequeue(out var request);
@@ -139,7 +139,8 @@ namespace Bribelia.StarterPack.Tests
                 Assert.Contains(report.ReportId.ToString(), Uri.UnescapeDataString(request.Item2));
 
                 Assert.False(new HttpReportSender(new Uri(server.Url + "/broken.php")).SendReport(report));
-                Assert.False(new HttpReportSender(new Uri(server.Url + "/post_report.php"), "PUT").SendReport(report));
+                Assert.False(new HttpReportSender(new Uri(server.Url + "/created.php")).SendReport(report));
+                Assert.False(new HttpReportSender(new Uri(server.Url + "/post_report.php"), "DELETE").SendReport(report));
             }
         }
 
