@@ -78,7 +78,7 @@ namespace Bribelia.StarterPack.Tests
             return (T)parent.Controls.Find(name, true).Single();
         }
 
-        protected static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -100,11 +100,7 @@ namespace Bribelia.StarterPack.Tests
 
         public TestServer()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = $"http://127.0.0.1:{port}";
+            Url = $"http://127.0.0.1:{Sandboxed.FreePort()}";
             listener.Prefixes.Add(Url + "/");
             listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
