@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -209,6 +210,36 @@ namespace Bribelia.StarterPack.Tests
                     form.Close();
                 });
             }
+        }
+
+        [Fact]
+        public void Components_PrepareUnpacksData_RegistryImportAndDebloatRunStandIns_CleanupDeletesData()
+        {
+            var stubs = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(stubs.FullName, "stubs")))
+                stubs = stubs.Parent;
+            var log = Path.Combine(Root, "stubs.log");
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(stubs.FullName, "stubs", "windows") + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("BRIBELIA_STUB_LOG", log);
+            Func<long, long, bool> progress = (done, total) => true;
+
+            // An elevated run ends Prepare at the volume label of drive C, which this host lacks,
+            // after the data is unpacked.
+            try { ComponentInfos["Vorbereiten der Installation"].Action(progress); }
+            catch (ArgumentException) when (!Directory.Exists("C:\\")) { }
+            var apps = File.ReadAllLines(Path.Combine(stubs.FullName, "002_Bribelia", "Data", "debloat-appx.lst"));
+
+            ComponentInfos["Powershell-Skripte aktivieren"].Action(progress);
+            var import = System.Text.RegularExpressions.Regex.Match(File.ReadAllLines(log).Single(), "^reg.exe import (.+/Powershell-ExecutionPolicy.reg) /reg:(32|64)$");
+            Assert.Contains("Windows Registry Editor Version 5.00", File.ReadAllText(import.Groups[1].Value));
+
+            ComponentInfos["Bloatware entfernen"].Action(progress);
+            var lines = File.ReadAllLines(log);
+            foreach (var app in apps)
+                Assert.Contains($"powershell.exe -Command Get-AppxPackage -Name {app} | Remove-AppxPackage", lines);
+
+            ComponentInfos["Bereinigen"].Action(progress);
+            Assert.False(File.Exists(import.Groups[1].Value));
         }
 
         [Fact]

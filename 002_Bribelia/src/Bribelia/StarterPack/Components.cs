@@ -2043,6 +2043,8 @@ namespace Bribelia.StarterPack {
 		private static void Cleanup(Func<long, long, bool> progressCallback) {
 			if (!progressCallback(0, 1)) return;
 
+			// Exists was cached by UnpackData before the folder was created.
+			DataDir.Refresh();
             if (DataDir.Exists) {
                 DataDir.Delete(true);
             }
