@@ -36,7 +36,7 @@ namespace Bribelia.StarterPack
                     return reader.ReadToEnd().Trim() == "Microsoft NCSI" ? NetworkStatus.Connected : NetworkStatus.LoginRequired;
                 }
             }
-            catch (Exception ex) when (ex is WebException || ex is SocketException || ex is NetworkInformationException || ex is AuthenticationException || ex is IOException)
+            catch (Exception ex) when (ex is WebException || ex is IOException)
             {
                 return NetworkStatus.NotConnected;
             }
