@@ -213,6 +213,33 @@ namespace Bribelia.StarterPack.Tests
         }
 
         [Fact]
+        public void OSSelector_CancelledForUnknownOS_EndsTheSetupWindow()
+        {
+            OSInformation.Version = OSVersion.Other;
+            try
+            {
+                RunForm(() =>
+                {
+                    var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                    timer.Tick += (s, e) =>
+                    {
+                        var selector = Application.OpenForms.OfType<OSSelector>().FirstOrDefault();
+                        if (selector == null)
+                            return;
+                        timer.Stop();
+                        Find<Button>(selector, "CancelSelection").PerformClick();
+                    };
+                    timer.Start();
+                    return new ContainerWindow();
+                }, form => { });
+            }
+            finally
+            {
+                OSInformation.Version = OSVersion.Windows10;
+            }
+        }
+
+        [Fact]
         public void Components_PrepareUnpacksData_RegistryImportAndDebloatRunStandIns_CleanupDeletesData()
         {
             var stubs = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);

@@ -74,7 +74,7 @@ namespace Bribelia.StarterPack.Tests
             report.ExtraMessage = "Beim Klicken";
             var file = Path.Combine(Root, "report.xml");
             report.Save(file);
-            xml.LoadXml(File.ReadAllText(file));
+            xml.Load(file);
             Assert.Equal("Beim Klicken", xml.SelectSingleNode("/CrashReport/Message").InnerText);
         }
 
@@ -141,6 +141,7 @@ namespace Bribelia.StarterPack.Tests
                 Assert.False(new HttpReportSender(new Uri(server.Url + "/broken.php")).SendReport(report));
                 Assert.False(new HttpReportSender(new Uri(server.Url + "/created.php")).SendReport(report));
                 Assert.False(new HttpReportSender(new Uri(server.Url + "/post_report.php"), "DELETE").SendReport(report));
+                Assert.False(new HttpReportSender(new Uri($"http://127.0.0.1:{FreePort()}/post_report.php")).SendReport(report));
             }
         }
 

@@ -38,7 +38,8 @@ namespace Bribelia.StarterPack
                     OSInformation.Version = dialog.Version;
                 else
                 {
-                    Close();
+                    // Deferred, as closing inside Load ends Application.Run with an exception.
+                    BeginInvoke(new MethodInvoker(Close));
                     return;
                 }
             }

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Xml;
 using System.Windows.Forms;
 using System.Reflection;
+using System.Text;
 
 namespace Cyberen.CrashReporting
 {
@@ -111,8 +112,8 @@ namespace Cyberen.CrashReporting
 			}
 
 			// The XML is written to a string with doc.Save, so the output includes an XML
-			// declaration.
-			using(StringWriter sw = new StringWriter())
+			// declaration; it names UTF-8, the encoding Save and HttpReportSender write it in.
+			using(StringWriter sw = new Utf8StringWriter())
 			{
 				doc.Save(sw);
 				// The writer's text is taken before disposal, while the StringWriter still holds
@@ -121,6 +122,14 @@ namespace Cyberen.CrashReporting
 			}
 		}
 		
+		/// <summary>
+		/// A string writer that declares UTF-8 instead of UTF-16.
+		/// </summary>
+		private class Utf8StringWriter : StringWriter
+		{
+			public override Encoding Encoding => Encoding.UTF8;
+		}
+
 		/// <summary>
 		/// Queries the user for permission to send the crash report to the developer. The current thread is blocked
 		/// until the user responds to the dialog prompt. This method must be called from an STA thread

@@ -61,6 +61,7 @@ namespace Cyberen.CrashReporting
 				);
 
 			HttpWebRequest req = WebRequest.CreateHttp(requestUri);
+			byte[] requestData = null;
 			
 			// ToUpper allows any case in the comparison, but the original spelling is passed to
 			// req.Method.
@@ -72,11 +73,8 @@ namespace Cyberen.CrashReporting
 					req.ContentType = "text/xml";
 					// The body is UTF-8 bytes. ContentLength must be the byte count, not the
 					// character count.
-					var requestData = Encoding.UTF8.GetBytes(report.ToString());
+					requestData = Encoding.UTF8.GetBytes(report.ToString());
 					req.ContentLength = requestData.Length;
-					// write the report XML that will be submitted to the server
-					req.GetRequestStream().Write(requestData, 0, requestData.Length);
-					// The request stream is written here but not closed before GetResponse.
 					break;
 				case "GET":
 					// For GET the report reaches the server only through the placeholders in the
@@ -87,12 +85,15 @@ namespace Cyberen.CrashReporting
 					//Unknown method
 					return false;
 			}
-			// Stays false for any exception, including the WebException thrown for non-2xx
-			// replies. Only an exact 200 counts as success.
+			// Stays false for any exception, including the WebException thrown for a refused
+			// connection or for non-2xx replies. Only an exact 200 counts as success.
 			var send = false;
 			//Now send our report to the server
 			try
 			{
+				// write the report XML that will be submitted to the server
+				if (requestData != null)
+					req.GetRequestStream().Write(requestData, 0, requestData.Length);
 				using (WebResponse resp = req.GetResponse())
 				{
 					// Other success codes such as 201 or 204 are reported as false.
