@@ -265,6 +265,11 @@ namespace Bribelia.StarterPack.Tests
             foreach (var app in apps)
                 Assert.Contains($"powershell.exe -Command Get-AppxPackage -Name {app} | Remove-AppxPackage", lines);
 
+            // Cancelled after the first step, no Windows feature is removed any more.
+            File.Delete(log);
+            ComponentInfos["Bloatware entfernen"].Action((done, total) => done == 0);
+            Assert.DoesNotContain(File.ReadAllLines(log), line => line.Contains("Disable-WindowsOptionalFeature"));
+
             ComponentInfos["Bereinigen"].Action(progress);
             Assert.False(File.Exists(import.Groups[1].Value));
         }

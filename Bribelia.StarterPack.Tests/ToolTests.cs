@@ -71,6 +71,9 @@ namespace Bribelia.StarterPack.Tests
             Assert.Equal("Testfehler", xml.SelectSingleNode("/CrashReport/Exception/Property[@Name='Message']/@Value").Value);
             Assert.Null(xml.SelectSingleNode("/CrashReport/Message"));
 
+            xml.LoadXml(new CrashReport(new SocketException(10061)).ToString());
+            Assert.Equal("ConnectionRefused", xml.SelectSingleNode("/CrashReport/Exception/Property[@Name='SocketErrorCode']/@Value").Value);
+
             report.ExtraMessage = "Beim Klicken";
             var file = Path.Combine(Root, "report.xml");
             report.Save(file);
@@ -184,6 +187,24 @@ namespace Bribelia.StarterPack.Tests
             Assert.Contains($"BugReport {report.ReportId} for", received.ToString());
 
             Assert.False(new SmtpReportSender("setup@vendor.example", "support@vendor.example", IPAddress.Loopback, (ushort)FreePort()).SendReport(report));
+
+            // With SSL and no port it asks for STARTTLS on the submission port.
+            var submission = new TcpListener(IPAddress.Loopback, 587);
+            submission.Start();
+            var sent = System.Threading.Tasks.Task.Run(() => new SmtpReportSender("setup@vendor.example", "support@vendor.example", "127.0.0.1", 0, true).SendReport(report));
+            var accepted = submission.AcceptTcpClientAsync();
+            Assert.True(accepted.Wait(10000), "nothing came to port 587");
+            using (var reader = new StreamReader(accepted.Result.GetStream()))
+            using (var writer = new StreamWriter(accepted.Result.GetStream()) { NewLine = "\r\n", AutoFlush = true })
+            {
+                writer.WriteLine("220 test");
+                reader.ReadLine();
+                writer.WriteLine("250-test\r\n250 STARTTLS");
+                Assert.Equal("STARTTLS", reader.ReadLine());
+                writer.WriteLine("454 TLS not available");
+                Assert.False(sent.Result);
+            }
+            submission.Stop();
         }
 
         [Fact]

@@ -145,12 +145,19 @@ namespace Bribelia.StarterPack.Updater
 
                 executable.StartInfo.UseShellExecute = false;
                 executable.Start();
+                executable.Dispose();
                 SigStop = true;
 
                 this.Invoke((MethodInvoker)delegate { Close(); });
             }
             catch (Exception ex)
             {
+                // Once the window has stopped the update it may be gone, so there is no one to tell.
+                if (SigStop)
+                {
+                    return;
+                }
+
                 this.Invoke((MethodInvoker)delegate 
                 {
                     MessageBox.Show(
@@ -172,13 +179,12 @@ namespace Bribelia.StarterPack.Updater
                 (MessageBox.Show(this, $"Update abbrechen?", "Bestätigung erforderlich", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes))
             {
                 SigStop = true;
+                PendingFileOperations.Add(new PendingFileOperations.PendingFileDeleteOperation(Assembly.GetAssembly(typeof(MainWindow)).Location));
             }
             else
             {
                 e.Cancel = true;
             }
-
-            PendingFileOperations.Add(new PendingFileOperations.PendingFileDeleteOperation(Assembly.GetAssembly(typeof(MainWindow)).Location));
         }
 
         private void MainWindow_Load(object sender, EventArgs e)

@@ -60,7 +60,10 @@ namespace Bribelia.StarterPack.Updater
                 {
                     if (child.ToLower() == components[i].ToLower())
                     {
-                        current = current.OpenSubKey(child, writeable);
+                        using (var parent = current)
+                        {
+                            current = parent.OpenSubKey(child, writeable);
+                        }
                         found = true;
                         break;
                     }
@@ -70,10 +73,14 @@ namespace Bribelia.StarterPack.Updater
                 {
                     if (writeable && create)
                     {
-                        current = current.CreateSubKey(components[i], writeable);
+                        using (var parent = current)
+                        {
+                            current = parent.CreateSubKey(components[i], writeable);
+                        }
                     }
                     else
                     {
+                        current.Close();
                         return null;
                     }
                 }

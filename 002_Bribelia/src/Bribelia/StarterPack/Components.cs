@@ -633,7 +633,7 @@ namespace Bribelia.StarterPack {
 		private static bool WaitForExit(this Process process, Func<long, long, bool> progressCallback, int milliseconds = 0) {
 			long trigger = 0, total = 0;
 			while (!process.HasExited && (milliseconds <= 0 || total <= milliseconds)) {
-				if ((trigger % 5 == 0 && !progressCallback(trigger++, 0)) || !progressCallback(trigger, 0)) {
+				if ((trigger % 5 == 0 && !progressCallback(trigger, 0)) || !progressCallback(trigger++, 0)) {
 					process.Kill();
 					return false;
 				}
@@ -1252,9 +1252,10 @@ namespace Bribelia.StarterPack {
                 using (var proc = RunVBScriptInteractive(new FileInfo(Path.Combine(DataDir.FullName, "acroread.vbs")))) {
 					text = proc.StandardOutput.ReadLine();
 					if (text == null) {
-						if ((text = proc.StandardError.ReadToEnd()) != null) {
+						if ((text = proc.StandardError.ReadToEnd()).Trim().Length > 0) {
 							throw new System.Exception("acroread.vbs: " + text.Trim());
 						}
+						proc.WaitForExit();
 						throw new System.Exception($"acroread.vbs failed with unknown error: {proc.ExitCode}");
 					}
 					if (!text.StartsWith("+OK")) {
@@ -1382,14 +1383,16 @@ namespace Bribelia.StarterPack {
 
 		private static void DisableBitLocker(Func<long, long, bool> progressCallback) {
 			if (!progressCallback(0, 1)) return;
-			var powershell = RunPowershellScriptInteractive(new FileInfo(Path.Combine(DataDir.FullName, "DisableBitLocker.ps1")));
-			while (!powershell.HasExited) {
-				var line = powershell.StandardOutput.ReadLine();
-				if (line != null && int.TryParse(line, out int progress)) {
-					if (!progressCallback(progress, 100)) {
-						powershell.Kill();
-                        powershell.WaitForExit();
-						return;
+			using (var powershell = RunPowershellScriptInteractive(new FileInfo(Path.Combine(DataDir.FullName, "DisableBitLocker.ps1")))) {
+				powershell.BeginErrorReadLine();
+				while (!powershell.HasExited) {
+					var line = powershell.StandardOutput.ReadLine();
+					if (line != null && int.TryParse(line, out int progress)) {
+						if (!progressCallback(progress, 100)) {
+							powershell.Kill();
+							powershell.WaitForExit();
+							return;
+						}
 					}
 				}
 			}
@@ -1592,7 +1595,7 @@ namespace Bribelia.StarterPack {
 			if (string.IsNullOrEmpty(lanmonitorFilename)) {
 				foreach (Match match in Regex.Matches(line, @"href=""https://downloads\.lancom-systems\.de/LANtools/(LANmonitor-[0-9A-Za-z\.-]+\.exe)""")) {
 					lanmonitorFilename = match.Groups[1].Value;
-					WebDownloader.DownloadFile(new Uri($"https://my.lancom-systems.de/download/LANtools/{match.Groups[1].Value}"), Path.Combine(DataDir.FullName, match.Groups[1].Value), progressCallback);
+					WebDownloader.DownloadFile(new Uri($"https://downloads.lancom-systems.de/LANtools/{match.Groups[1].Value}"), Path.Combine(DataDir.FullName, match.Groups[1].Value), progressCallback);
 					break;
 				}
 			}
@@ -1899,7 +1902,7 @@ namespace Bribelia.StarterPack {
 				var entry = archive.GetEntry("RetroBar.exe");
 				using (Stream reader = entry.Open())
 				using (Stream writer = new FileStream(Path.Combine(installdir, "RetroBar.exe"), FileMode.Create, FileAccess.Write, FileShare.None)) {
-					long total = entry.Length;
+					long total = entry.Length, done = 0;
 					byte[] buffer = new byte[5 << 20]; // 5 MB buffer
 
 					if (!progressCallback(0, 1)) return;
@@ -1907,7 +1910,7 @@ namespace Bribelia.StarterPack {
 					while ((read = reader.Read(buffer, 0, buffer.Length)) > 0) {
 						writer.Write(buffer, 0, read);
 
-						if (!progressCallback(read, total)) return; 
+						if (!progressCallback(done += read, total)) return;
 					}
 					if (!progressCallback(1, 1)) return;
 				}
@@ -1957,7 +1960,7 @@ namespace Bribelia.StarterPack {
 						proc.Start();
 						proc.WaitForExit();
 					}
-					if (!progressCallback(++pos, appx.Length * 3 + dism.Length)) break;
+					if (!progressCallback(++pos, appx.Length * 3 + dism.Length)) return;
 
 					using (Process proc = new Process {
 						StartInfo = new ProcessStartInfo {
@@ -1970,7 +1973,7 @@ namespace Bribelia.StarterPack {
 						proc.Start();
 						proc.WaitForExit();
 					}
-					if (!progressCallback(++pos, appx.Length * 3 + dism.Length)) break;
+					if (!progressCallback(++pos, appx.Length * 3 + dism.Length)) return;
 				}
 
 				using (Process proc = new Process {
@@ -1984,7 +1987,7 @@ namespace Bribelia.StarterPack {
 					proc.Start();
 					proc.WaitForExit();
 				}
-				if (!progressCallback(++pos, appx.Length * (UACHelper.IsElevated ? 3 : 1) + (UACHelper.IsElevated ? dism.Length : 0))) break;
+				if (!progressCallback(++pos, appx.Length * (UACHelper.IsElevated ? 3 : 1) + (UACHelper.IsElevated ? dism.Length : 0))) return;
 			}
 
 			// remove windows features/ system components

@@ -95,26 +95,29 @@ namespace Bribelia.StarterPack
 
                 // Abort takes effect only between components or through the callback; a running
                 // component is not interrupted here.
-                while (Components.Count > 0 && !abortFlag)
+                using (regCompInst)
                 {
-                    var component = Components.Dequeue();
-
-                    Invoke(new MethodInvoker(() =>
+                    while (Components.Count > 0 && !abortFlag)
                     {
-                        Details.Items.Add(ProgressComponentLabel.Text = component.Key + "...");
-                    }));
+                        var component = Components.Dequeue();
 
-                    // The marker is written only after the action returns without throwing, so a
-                    // failed component is never recorded.
-                    component.Value(ProgressCallback);
+                        Invoke(new MethodInvoker(() =>
+                        {
+                            Details.Items.Add(ProgressComponentLabel.Text = component.Key + "...");
+                        }));
 
-                    // remember component as been installed successfully.
-                    regCompInst.SetValue(component.Key, 1, RegistryValueKind.DWord);
+                        // The marker is written only after the action returns without throwing, so a
+                        // failed component is never recorded.
+                        component.Value(ProgressCallback);
 
-                    Invoke(new MethodInvoker(() =>
-                    {
-                        ProgressTotal.PerformStep();
-                    }));
+                        // remember component as been installed successfully.
+                        regCompInst.SetValue(component.Key, 1, RegistryValueKind.DWord);
+
+                        Invoke(new MethodInvoker(() =>
+                        {
+                            ProgressTotal.PerformStep();
+                        }));
+                    }
                 }
 
                 Invoke(new MethodInvoker(() => {
@@ -127,10 +130,10 @@ namespace Bribelia.StarterPack
                 if (UACHelper.IsElevated)
                 {
                     // Write install timestamp
-                    var regStarterPack = RegistryEx.OpenKey("HKEY_LOCAL_MACHINE\\SOFTWARE\\Bribelia GmbH\\Bribelia.StarterPack", RegistryView.Default, true /*write*/, true /*create_on_demand*/);
                     // Seconds since 1970 from local time, not UTC, cast to UInt32; e.g. 2024-01-01
                     // 00:00 local gives 1704067200.
-                    regStarterPack.SetValue("InstallTimestamp", (UInt32)(DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds, RegistryValueKind.DWord);
+                    using (var regStarterPack = RegistryEx.OpenKey("HKEY_LOCAL_MACHINE\\SOFTWARE\\Bribelia GmbH\\Bribelia.StarterPack", RegistryView.Default, true /*write*/, true /*create_on_demand*/))
+                        regStarterPack.SetValue("InstallTimestamp", (UInt32)(DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds, RegistryValueKind.DWord);
                 }
             }
             catch (Exception ex) {

@@ -211,11 +211,11 @@ namespace Bribelia.StarterPack
             catch (Exception ex)
             {
                 // Exceptions raised during startup are reported interactively, and then the
-                // process exits with code 0.
+                // process exits with code 1, as a setup that did not finish does.
                 CrashReport report = new CrashReport(ex, null, "");
                 report.SendInteractive(reportSender);
 
-                Environment.Exit(0);
+                Environment.Exit(1);
             }
         }
 
@@ -231,7 +231,7 @@ namespace Bribelia.StarterPack
                 CrashReport report = new CrashReport(ex, null, "");
                 report.SendInteractive(reportSender);
 
-                Environment.Exit(0);
+                Environment.Exit(1);
             }
         }
 
@@ -240,7 +240,7 @@ namespace Bribelia.StarterPack
             CrashReport report = new CrashReport(e.Exception, null, "");
             report.SendInteractive(reportSender);
 
-            Environment.Exit(0);
+            Environment.Exit(1);
         }
     }
 }

@@ -77,9 +77,10 @@ namespace Bribelia.StarterPack
                 {
                     if (skName.ToLower() == pathParts[i].ToLower())
                     {
-                        // Each intermediate key replaced here is never closed, so only the final
-                        // key is handed back to the caller.
-                        rk = rk.OpenSubKey(skName, writeable);
+                        // Each key passed on the way is closed, so only the final key is handed
+                        // back to the caller.
+                        using (RegistryKey parent = rk)
+                            rk = parent.OpenSubKey(skName, writeable);
                         skExists = true;
                         break;
                     }
@@ -90,9 +91,13 @@ namespace Bribelia.StarterPack
                     // A missing segment is created only when both writeable and create are true;
                     // otherwise the method returns null.
                     if (writeable && create)
-                        rk = rk.CreateSubKey(pathParts[i], writeable);
+                        using (RegistryKey parent = rk)
+                            rk = parent.CreateSubKey(pathParts[i], writeable);
                     else
+                    {
+                        rk.Close();
                         return null;
+                    }
                 }
             }
 

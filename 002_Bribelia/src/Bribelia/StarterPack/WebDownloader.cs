@@ -99,10 +99,9 @@ namespace Bribelia.StarterPack
                         ms.Write(buffer, 0, segmentLength);
 
                         // Percent example: 2,048 bytes of an 8,192-byte body gives 25. An unknown
-                        // length of -1 makes this value negative, and a length of 0 throws
-                        // DivideByZeroException.
+                        // length of -1 gives 0.
                         if (statusCallback != null)
-                            if (!statusCallback.Invoke(ms.Length * 100 / res.ContentLength, 100))
+                            if (!statusCallback.Invoke(res.ContentLength > 0 ? ms.Length * 100 / res.ContentLength : 0, 100))
                                 break;
                     }
 

@@ -53,8 +53,8 @@ namespace Cyberen.CrashReporting
                         continue;
                     }
 
-                    // Exact type matches only: enums, bool, char and nullable wrappers do not
-                    // match here and fall through to the later branches.
+                    // Numbers and strings by exact type, other primitives (bool, char), enums,
+                    // DateTime and Guid write their value too.
                     if(value.GetType() == typeof(byte) ||
                     value.GetType() == typeof(sbyte) ||
                     value.GetType() == typeof(short) ||
@@ -66,7 +66,9 @@ namespace Cyberen.CrashReporting
                     value.GetType() == typeof(float) ||
                     value.GetType() == typeof(double) ||
                     value.GetType() == typeof(decimal) ||
-                    value.GetType() == typeof(string)) {
+                    value.GetType() == typeof(string) ||
+                    value.GetType().IsPrimitive || value.GetType().IsEnum ||
+                    value is DateTime || value is Guid) {
                         c.SetAttribute("Value", value.ToString());
                     } else if(value.GetType().GetInterfaces().Contains(typeof(IDictionary))) {
                         var iDictionary = value as IDictionary;
@@ -79,7 +81,7 @@ namespace Cyberen.CrashReporting
                     } else if(value.GetType().GetInterfaces().Contains(typeof(IEnumerable)) ||
                     value.GetType().GetInterfaces().Contains(typeof(IEnumerator)) ||
                     value.GetType().IsArray ||
-                    value.GetType().FullName.Equals("System.Reflection.RuntimeType") ||
+                    value.GetType().FullName.Equals("System.RuntimeType") ||
                     value.GetType().FullName.Equals("System.Reflection.RuntimeModule") ||
                     value.GetType().FullName.Equals("System.Reflection.RuntimeAssembly") ||
                     value.GetType().FullName.Equals("System.Reflection.RuntimeTypeHandle") ||

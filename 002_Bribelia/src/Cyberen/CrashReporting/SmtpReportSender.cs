@@ -15,19 +15,20 @@ namespace Cyberen.CrashReporting
         string ReceipientAddress;
 
         /// <summary>
-        /// A port of 0 picks 465 with SSL or 25 without, e.g. ssl=true gives 465.
+        /// A port of 0 picks 587 with SSL (STARTTLS, the only TLS that SmtpClient speaks) or 25
+        /// without, e.g. ssl=true gives 587.
         /// </summary>
         public SmtpReportSender(string senderAddress, string receipientAddress, IPAddress serverAddress, ushort port = 0, bool ssl = false, string username = null, string password = null)
-            : this(senderAddress, receipientAddress, new IPEndPoint(serverAddress, port == 0 ? (ssl ? 465 : 25) : port), ssl, username, password)
+            : this(senderAddress, receipientAddress, new IPEndPoint(serverAddress, port == 0 ? (ssl ? 587 : 25) : port), ssl, username, password)
         {
         }
 
         public SmtpReportSender(string senderAddress, string receipientAddress, string hostname, ushort port = 0, bool ssl = false, string username = null, string password = null)
         {
-            // Same default port rule as the IP address overload: 0 becomes 465 with SSL, 25
+            // Same default port rule as the IP address overload: 0 becomes 587 with SSL, 25
             // otherwise.
             if(port == 0)
-                port = (ushort)(ssl ? 465 : 25);
+                port = (ushort)(ssl ? 587 : 25);
 
             SmtpClient = new SmtpClient(hostname, port);
             // Credentials are set only when a username is given; a null password becomes an empty

@@ -289,11 +289,11 @@ namespace Cyberen.ShellTools
 			// Cut the provided pattern into pieces and strip trailing empty segments
 			string[] segments = pathSplitter.Split(pattern);
 			// Trailing separators would leave empty segments at the end. They are removed so that
-			// "dir\" and "dir" give the same result.
-			while (segments.Length > 0 && String.IsNullOrEmpty(segments[segments.Length-1])) {
+			// "dir\" and "dir" give the same result; a rooted pattern keeps its root's segment.
+			while (segments.Length > (Path.IsPathRooted(pattern) ? 1 : 0) && String.IsNullOrEmpty(segments[segments.Length-1])) {
 				segments = segments.Take(segments.Length-1).ToArray();
 			}
-			// Reached for an empty pattern or one made only of separators.
+			// Reached for an empty pattern.
 			if (segments.Length == 0) {
 				// If there were no path segments left, return an empty array
 				return new DirectoryInfo[] {};
