@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -236,6 +237,44 @@ namespace Bribelia.StarterPack.Tests
             finally
             {
                 OSInformation.Version = OSVersion.Windows10;
+            }
+        }
+
+        [Fact]
+        public void StartFailure_AsUser_CancelledReportEndsWithExitCode1()
+        {
+            // A list file that the user (nobody) may not read fails the start; the crash dialog is
+            // cancelled with a click on its "Cancel" button, at its lower left.
+            string Run(string file, string args)
+            {
+                using (var process = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true }))
+                    return process.StandardOutput.ReadToEnd();
+            }
+            var dir = Path.Combine(Root, "crash");
+            Directory.CreateDirectory(dir);
+            var setup = Path.Combine(dir, "Bribelia.StarterPack.exe");
+            File.Copy(typeof(WelcomePage).Assembly.Location, setup);
+            File.WriteAllText(Path.Combine(dir, "secret.lst"), "Bloatware entfernen");
+            Run("chmod", $"-R a+rwX \"{dir}\"");
+            Run("chmod", $"600 \"{Path.Combine(dir, "secret.lst")}\"");
+            var start = new ProcessStartInfo("setpriv", $"--reuid=65534 --regid=65534 --clear-groups mono \"{setup}\" \"{Path.Combine(dir, "secret.lst")}\"") { UseShellExecute = false };
+            start.EnvironmentVariables["HOME"] = dir;
+            var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
+            if (!string.IsNullOrEmpty(xauthority))
+            {
+                File.Copy(xauthority, Path.Combine(dir, "Xauthority"));
+                Run("chmod", $"644 \"{Path.Combine(dir, "Xauthority")}\"");
+                start.EnvironmentVariables["XAUTHORITY"] = Path.Combine(dir, "Xauthority");
+            }
+            using (var child = Process.Start(start))
+            {
+                var geometry = Run("timeout", "30 xdotool search --sync --name \"^Crash Report$\" sleep 1 getwindowgeometry --shell %1");
+                string Value(string name) => System.Text.RegularExpressions.Regex.Match(geometry, name + "=([0-9]+)").Groups[1].Value;
+                Run("xdotool", $"mousemove --window {Value("WINDOW")} 42 {int.Parse(Value("HEIGHT")) - 17} click 1");
+                if (!child.WaitForExit(30000))
+                    child.Kill();
+                Assert.True(child.HasExited);
+                Assert.Equal(1, child.ExitCode);
             }
         }
 
