@@ -91,8 +91,10 @@ namespace Bribelia.StarterPack
                     // A missing segment is created only when both writeable and create are true;
                     // otherwise the method returns null.
                     if (writeable && create)
+                    {
                         using (RegistryKey parent = rk)
                             rk = parent.CreateSubKey(pathParts[i], writeable);
+                    }
                     else
                     {
                         rk.Close();
