@@ -293,7 +293,7 @@ namespace Bribelia.StarterPack.Tests
             // after the data is unpacked.
             try { ComponentInfos["Vorbereiten der Installation"].Action(progress); }
             catch (ArgumentException) when (!Directory.Exists("C:\\")) { }
-            var apps = File.ReadAllLines(Path.Combine(stubs.FullName, "002_Bribelia", "Data", "debloat-appx.lst"));
+            var apps = File.ReadAllLines(Path.Combine(stubs.FullName, "Bribelia.StarterPack", "Data", "debloat-appx.lst"));
 
             ComponentInfos["Powershell-Skripte aktivieren"].Action(progress);
             var import = System.Text.RegularExpressions.Regex.Match(File.ReadAllLines(log).Single(), "^reg.exe import (.+/Powershell-ExecutionPolicy.reg) /reg:(32|64)$");
