@@ -80,10 +80,10 @@ namespace Bribelia.StarterPack
 
         public static AtomFeed Load(Uri url)
         {
-            using(WebClient wc1 = new WebClient()) {
+            using(WebClient wc = new WebClient()) {
                 // The whole response is downloaded as bytes before parsing, so the XML declaration
                 // picks the encoding; network and XML errors propagate to the caller.
-                using(Stream reader = new MemoryStream(wc1.DownloadData(url))) {
+                using(Stream reader = new MemoryStream(wc.DownloadData(url))) {
                     XmlDocument xdoc = new XmlDocument();
                     // Null resolver keeps the load from fetching external DTDs or entities; the
                     // feed is parsed from its own text only.

@@ -845,8 +845,8 @@ namespace Bribelia.StarterPack {
 					foreach (AtomFeedEntry entry in AtomFeed.Load(new Uri("https://github.com/Open-Shell/Open-Shell-Menu/releases.atom")).Entries) {
 						foreach (AtomFeedLink link in entry.Links) {
 							string version = link.Url.ToString().Replace("https://github.com/Open-Shell/Open-Shell-Menu/releases/tag/", "").Trim().Trim('/').Trim();
-							string version2 = version.Substring(1).Replace(".", "_");
-							osurl = new Uri($"https://github.com/Open-Shell/Open-Shell-Menu/releases/download/{version}/OpenShellSetup_{version2}.exe");
+							string fileVersion = version.Substring(1).Replace(".", "_");
+							osurl = new Uri($"https://github.com/Open-Shell/Open-Shell-Menu/releases/download/{version}/OpenShellSetup_{fileVersion}.exe");
 							break;
 						}
 
@@ -1516,10 +1516,10 @@ namespace Bribelia.StarterPack {
 
 		private static void RemoveOneDrive(Func<long, long, bool> progressCallback) {
 			if (!progressCallback(0, 1)) return;
-			RegistryKey onedriveUninstallPath = RegistryEx.OpenKey(@"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\OneDriveSetup.exe", RegistryView.Registry64) ?? RegistryEx.OpenKey(@"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\OneDriveSetup.exe", RegistryView.Registry32);
-			if (onedriveUninstallPath != null) {
-				object onedriveUninstallCommand = onedriveUninstallPath.GetValue("UninstallString");
-				if (onedriveUninstallCommand != null && onedriveUninstallPath.GetValueKind("UninstallString") == RegistryValueKind.String) {
+			RegistryKey onedriveUninstallKey = RegistryEx.OpenKey(@"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\OneDriveSetup.exe", RegistryView.Registry64) ?? RegistryEx.OpenKey(@"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\OneDriveSetup.exe", RegistryView.Registry32);
+			if (onedriveUninstallKey != null) {
+				object onedriveUninstallCommand = onedriveUninstallKey.GetValue("UninstallString");
+				if (onedriveUninstallCommand != null && onedriveUninstallKey.GetValueKind("UninstallString") == RegistryValueKind.String) {
 					string[] cmd = CommandTokenizer.Tokenize(((string)onedriveUninstallCommand).Replace(@"\", @"\\"));
 					using (Process proc = new Process {
 						StartInfo = new ProcessStartInfo {
@@ -1539,9 +1539,9 @@ namespace Bribelia.StarterPack {
 
 		private static void InstallWireGuard(Func<long, long, bool> progressCallback) {
 			if (!progressCallback(0, 1)) return;
-			string line = WebDownloader.DownloadString(new Uri("https://download.wireguard.com/windows-client/latest.sig"));
+			string page = WebDownloader.DownloadString(new Uri("https://download.wireguard.com/windows-client/latest.sig"));
 			bool downloaded = false;
-			foreach (Match match in Regex.Matches(line, @"wireguard-([^-]+)-([0-9\.]+)\.msi")) {
+			foreach (Match match in Regex.Matches(page, @"wireguard-([^-]+)-([0-9\.]+)\.msi")) {
 				if (Is64BitOS && match.Groups[1].Value.ToLower().Equals("amd64") || !Is64BitOS && match.Groups[1].ToString().ToLower().Equals("x86")) {
 					WebDownloader.DownloadFile(new Uri($"https://download.wireguard.com/windows-client/wireguard-{match.Groups[1].Value}-{match.Groups[2].Value}.msi"), Path.Combine(DataDir.FullName, "wireguard.msi"), progressCallback);
 					downloaded = true;
@@ -1568,17 +1568,17 @@ namespace Bribelia.StarterPack {
 
 		private static void InstallLANconfig(Func<long, long, bool> progressCallback) {
 			if (!progressCallback(0, 1)) return;
-			string line = WebDownloader.DownloadString(new Uri("https://my.lancom-systems.de/downloads/"));
+			string page = WebDownloader.DownloadString(new Uri("https://my.lancom-systems.de/downloads/"));
 			string lanconfigFilename = null;
 			string lanmonitorFilename = null;
-			foreach (Match match in Regex.Matches(line, @"href=""https://downloads\.lancom-systems\.de/LANtools/(LANconfig-[0-9A-Za-z\.-]+\.exe)""")) {
+			foreach (Match match in Regex.Matches(page, @"href=""https://downloads\.lancom-systems\.de/LANtools/(LANconfig-[0-9A-Za-z\.-]+\.exe)""")) {
 				lanconfigFilename = match.Groups[1].Value;
 				WebDownloader.DownloadFile(new Uri($"https://downloads.lancom-systems.de/LANtools/{match.Groups[1].Value}"), Path.Combine(DataDir.FullName, match.Groups[1].Value), progressCallback);
 				break;
 			}
 
 			if (string.IsNullOrEmpty(lanconfigFilename)) {
-				foreach (Match match in Regex.Matches(line, @"href=""https://my\.lancom-systems\.de/download/LANtools/(LANconfig-[0-9A-Za-z\.-]+\.exe)""")) {
+				foreach (Match match in Regex.Matches(page, @"href=""https://my\.lancom-systems\.de/download/LANtools/(LANconfig-[0-9A-Za-z\.-]+\.exe)""")) {
 					lanconfigFilename = match.Groups[1].Value;
 					WebDownloader.DownloadFile(new Uri($"https://my.lancom-systems.de/download/LANtools/{match.Groups[1].Value}"), Path.Combine(DataDir.FullName, match.Groups[1].Value), progressCallback);
 					break;
@@ -1586,14 +1586,14 @@ namespace Bribelia.StarterPack {
 			}
 
 			if (!progressCallback(0, 1)) return;
-			foreach (Match match in Regex.Matches(line, @"href=""https://my\.lancom-systems\.de/download/LANtools/(LANmonitor-[0-9A-Za-z\.-]+\.exe)""")) {
+			foreach (Match match in Regex.Matches(page, @"href=""https://my\.lancom-systems\.de/download/LANtools/(LANmonitor-[0-9A-Za-z\.-]+\.exe)""")) {
 				lanmonitorFilename = match.Groups[1].Value;
 				WebDownloader.DownloadFile(new Uri($"https://my.lancom-systems.de/download/LANtools/{match.Groups[1].Value}"), Path.Combine(DataDir.FullName, match.Groups[1].Value), progressCallback);
 				break;
 			}
 
 			if (string.IsNullOrEmpty(lanmonitorFilename)) {
-				foreach (Match match in Regex.Matches(line, @"href=""https://downloads\.lancom-systems\.de/LANtools/(LANmonitor-[0-9A-Za-z\.-]+\.exe)""")) {
+				foreach (Match match in Regex.Matches(page, @"href=""https://downloads\.lancom-systems\.de/LANtools/(LANmonitor-[0-9A-Za-z\.-]+\.exe)""")) {
 					lanmonitorFilename = match.Groups[1].Value;
 					WebDownloader.DownloadFile(new Uri($"https://downloads.lancom-systems.de/LANtools/{match.Groups[1].Value}"), Path.Combine(DataDir.FullName, match.Groups[1].Value), progressCallback);
 					break;
@@ -1638,9 +1638,9 @@ namespace Bribelia.StarterPack {
 
 		private static void InstallNotepadPlusPlus(Func<long, long, bool> progressCallback) {
 			if (!progressCallback(0, 1)) return;
-			string line = WebDownloader.DownloadString(new Uri("https://notepad-plus-plus.org/downloads/"));
+			string page = WebDownloader.DownloadString(new Uri("https://notepad-plus-plus.org/downloads/"));
 			string filename = null;
-			foreach (Match match in Regex.Matches(line, @"Current Version ([0-9\.]+)")) {
+			foreach (Match match in Regex.Matches(page, @"Current Version ([0-9\.]+)")) {
 				filename = $"npp.{match.Groups[1].Value}.Installer.x64.exe";
 				WebDownloader.DownloadFile(new Uri($"https://github.com/notepad-plus-plus/notepad-plus-plus/releases/download/v{match.Groups[1].Value}/npp.{match.Groups[1].Value}.Installer.x64.exe"), Path.Combine(DataDir.FullName, filename), progressCallback);
 				break;
@@ -1663,9 +1663,9 @@ namespace Bribelia.StarterPack {
 
 		private static void Install7Zip(Func<long, long, bool> progressCallback) {
 			if (!progressCallback(0, 1)) return;
-			string line = WebDownloader.DownloadString(new Uri("https://7-zip.de/download.html"));
+			string page = WebDownloader.DownloadString(new Uri("https://7-zip.de/download.html"));
 			string filename = null;
-			foreach (Match match in Regex.Matches(line, @"https://7-zip.org/a/(7z[0-9]+-x64\.exe)")) {
+			foreach (Match match in Regex.Matches(page, @"https://7-zip.org/a/(7z[0-9]+-x64\.exe)")) {
 				filename = match.Groups[1].Value;
 				WebDownloader.DownloadFile(new Uri($"https://7-zip.org/a/{match.Groups[1].Value}"), Path.Combine(DataDir.FullName, filename), progressCallback);
 				break;
@@ -1688,9 +1688,9 @@ namespace Bribelia.StarterPack {
 
 		private static void InstallLibreOffice(Func<long, long, bool> progressCallback) {
 			if (!progressCallback(0, 1)) return;
-			string line = WebDownloader.DownloadString(new Uri("https://download.documentfoundation.org/libreoffice/stable/"));
+			string page = WebDownloader.DownloadString(new Uri("https://download.documentfoundation.org/libreoffice/stable/"));
 			string version = null;
-			foreach (Match match in Regex.Matches(line, @"<a href=""([0-9\.]+)/"">([0-9\.]+)/</a>")) {
+			foreach (Match match in Regex.Matches(page, @"<a href=""([0-9\.]+)/"">([0-9\.]+)/</a>")) {
 				if (match.Groups[1].Value == match.Groups[2].Value) {
 					version = match.Groups[1].Value;
 					break;

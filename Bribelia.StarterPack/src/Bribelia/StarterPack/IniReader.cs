@@ -11,11 +11,11 @@ namespace Bribelia.StarterPack
     /// </summary>
     class IniReader
     {
-        public char CommmentIndicator { get; set; }
+        public char CommentIndicator { get; set; }
 
         public IniReader()
         {
-            CommmentIndicator = ';';
+            CommentIndicator = ';';
         }
 
         public Dictionary<string, Dictionary<string, string>> Load(string filename)
@@ -53,7 +53,7 @@ namespace Bribelia.StarterPack
                 line = line.Trim();
                 // Only lines whose first non-blank character is the indicator are comments; a
                 // trailing indicator stays part of the value.
-                if (string.IsNullOrEmpty(line) || line.First() == CommmentIndicator)
+                if (string.IsNullOrEmpty(line) || line.First() == CommentIndicator)
                     continue;
 
                 if (line.First() == '[' && line.Last() == ']')

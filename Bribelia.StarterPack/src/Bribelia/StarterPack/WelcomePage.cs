@@ -95,16 +95,16 @@ namespace Bribelia.StarterPack
 
                     if (vLocal.CompareTo(vRemote) < 0)
                     {
-                        bool dup = false;
+                        bool doUpdate = false;
 
                         // Unattended runs accept the update without asking.
                         if (RuntimeOptions.Unattended)
                         {
-                            dup = true;
+                            doUpdate = true;
                         }
                         else
                         {
-                            dup = MessageBox.Show(this, string.Format(
+                            doUpdate = MessageBox.Show(this, string.Format(
                             "Eine neuere Version von Bribelia.StarterPack ist verfügbar.\r\n\r\n" +
                             "Ausgeführte Version: {0}\r\n" +
                             "Verfügbare Version: {1}\r\n\r\n" +
@@ -113,7 +113,7 @@ namespace Bribelia.StarterPack
                             ), "Neue Version verfügbar", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
                         }
 
-                        if (dup)
+                        if (doUpdate)
                         {
                             string updexe = null, tmpdirname = "";
                             DirectoryInfo td;
@@ -154,13 +154,13 @@ namespace Bribelia.StarterPack
 
                             // The current selection is passed to the updater through a file, and
                             // that file's path goes in an environment variable.
-                            string cmstrs = null;
+                            string componentsFile = null;
 
                             if (RuntimeOptions.SelectedComponents.Count > 0)
                             {
-                                cmstrs = Path.Combine(td.FullName, "Components.lst");
+                                componentsFile = Path.Combine(td.FullName, "Components.lst");
 
-                                using (Stream fs = new FileStream(cmstrs, FileMode.Create, FileAccess.Write, FileShare.Read))
+                                using (Stream fs = new FileStream(componentsFile, FileMode.Create, FileAccess.Write, FileShare.Read))
                                 using (TextWriter tw = new StreamWriter(fs))
                                     tw.Write(string.Join("\r\n", RuntimeOptions.SelectedComponents));
                             }
@@ -182,8 +182,8 @@ namespace Bribelia.StarterPack
                             p.StartInfo.EnvironmentVariables["BRIBELIA_STARTERPACK_ELEVATED"] = (UACHelper.IsElevated ? "Y" : "N");
                             p.StartInfo.EnvironmentVariables["BRIBELIA_STARTERPACK_UNATTENDED"] = (RuntimeOptions.Unattended ? "Y" : "N");
 
-                            if (!string.IsNullOrEmpty(cmstrs))
-                                p.StartInfo.EnvironmentVariables["BRIBELIA_STARTERPACK_COMPONENTS"] = cmstrs;
+                            if (!string.IsNullOrEmpty(componentsFile))
+                                p.StartInfo.EnvironmentVariables["BRIBELIA_STARTERPACK_COMPONENTS"] = componentsFile;
 
                             p.Start();
 

@@ -41,15 +41,15 @@ namespace Cyberen.CrashReporting
                         continue;
                     }
 
-                    XmlElement c = doc.CreateElement("Property");
-                    c.SetAttribute("Name", property.Name);
-                    c.SetAttribute("Type", property.PropertyType.Name);
+                    XmlElement propertyElement = doc.CreateElement("Property");
+                    propertyElement.SetAttribute("Name", property.Name);
+                    propertyElement.SetAttribute("Type", property.PropertyType.Name);
 
-                    element.AppendChild(c);
+                    element.AppendChild(propertyElement);
 
                     // Null values still get a Property element, marked IsNull instead of Value.
                     if(value == null) {
-                        c.SetAttribute("IsNull", "True");
+                        propertyElement.SetAttribute("IsNull", "True");
                         continue;
                     }
 
@@ -69,12 +69,12 @@ namespace Cyberen.CrashReporting
                     value.GetType() == typeof(string) ||
                     value.GetType().IsPrimitive || value.GetType().IsEnum ||
                     value is DateTime || value is Guid) {
-                        c.SetAttribute("Value", value.ToString());
+                        propertyElement.SetAttribute("Value", value.ToString());
                     } else if(value.GetType().GetInterfaces().Contains(typeof(IDictionary))) {
                         var iDictionary = value as IDictionary;
                         foreach(var key in iDictionary.Keys) {
                             var entry = doc.CreateElement("IDictionaryEntry");
-                            c.AppendChild(entry);
+                            propertyElement.AppendChild(entry);
                             entry.SetAttribute("Key", (key ?? "").ToString());
                             entry.SetAttribute("Value", (iDictionary[key] ?? "").ToString());
                         }
@@ -92,7 +92,7 @@ namespace Cyberen.CrashReporting
                     depth >= max_depth)
                         continue;
                     else 
-                        DumpProperties(value, doc, c, depth + 1, max_depth);
+                        DumpProperties(value, doc, propertyElement, depth + 1, max_depth);
                 } catch(Exception) {
                     // Any failure while writing one property moves on to the next rather than
                     // abandoning the document.

@@ -87,8 +87,8 @@ namespace Cyberen.CrashReporting
 			}
 			// Stays false for any exception, including the WebException thrown for a refused
 			// connection or for non-2xx replies. Only an exact 200 counts as success.
-			var send = false;
-			//Now send our report to the server
+			var sent = false;
+			//Now sent our report to the server
 			try
 			{
 				// write the report XML that will be submitted to the server
@@ -97,14 +97,14 @@ namespace Cyberen.CrashReporting
 				using (WebResponse resp = req.GetResponse())
 				{
 					// Other success codes such as 201 or 204 are reported as false.
-					send = ((HttpWebResponse)resp).StatusCode == HttpStatusCode.OK;
+					sent = ((HttpWebResponse)resp).StatusCode == HttpStatusCode.OK;
 				}
 			}
 			catch
 			{
 
 			}
-			return send;
+			return sent;
 		}
 		
 		/// <summary>

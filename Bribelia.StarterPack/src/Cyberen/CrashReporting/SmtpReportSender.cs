@@ -12,18 +12,18 @@ namespace Cyberen.CrashReporting
     {
         SmtpClient SmtpClient;
         string SenderAddress;
-        string ReceipientAddress;
+        string RecipientAddress;
 
         /// <summary>
         /// A port of 0 picks 587 with SSL (STARTTLS, the only TLS that SmtpClient speaks) or 25
         /// without, e.g. ssl=true gives 587.
         /// </summary>
-        public SmtpReportSender(string senderAddress, string receipientAddress, IPAddress serverAddress, ushort port = 0, bool ssl = false, string username = null, string password = null)
-            : this(senderAddress, receipientAddress, new IPEndPoint(serverAddress, port == 0 ? (ssl ? 587 : 25) : port), ssl, username, password)
+        public SmtpReportSender(string senderAddress, string recipientAddress, IPAddress serverAddress, ushort port = 0, bool ssl = false, string username = null, string password = null)
+            : this(senderAddress, recipientAddress, new IPEndPoint(serverAddress, port == 0 ? (ssl ? 587 : 25) : port), ssl, username, password)
         {
         }
 
-        public SmtpReportSender(string senderAddress, string receipientAddress, string hostname, ushort port = 0, bool ssl = false, string username = null, string password = null)
+        public SmtpReportSender(string senderAddress, string recipientAddress, string hostname, ushort port = 0, bool ssl = false, string username = null, string password = null)
         {
             // Same default port rule as the IP address overload: 0 becomes 587 with SSL, 25
             // otherwise.
@@ -38,10 +38,10 @@ namespace Cyberen.CrashReporting
             SmtpClient.EnableSsl = ssl;
 
             SenderAddress = senderAddress;
-            ReceipientAddress = receipientAddress;
+            RecipientAddress = recipientAddress;
         }
 
-        public SmtpReportSender(string senderAddress, string receipientAddress, IPEndPoint serverEndPoint, bool ssl = false, string username = null, string password = null)
+        public SmtpReportSender(string senderAddress, string recipientAddress, IPEndPoint serverEndPoint, bool ssl = false, string username = null, string password = null)
         {
             SmtpClient = new SmtpClient(serverEndPoint.Address.ToString(), serverEndPoint.Port);
             if (!String.IsNullOrEmpty(username))
@@ -49,12 +49,12 @@ namespace Cyberen.CrashReporting
             SmtpClient.EnableSsl = ssl;
             
             SenderAddress = senderAddress;
-            ReceipientAddress = receipientAddress;
+            RecipientAddress = recipientAddress;
         }
 
         public bool SendReport(CrashReport report)
         {
-            var message = new MailMessage(SenderAddress, ReceipientAddress)
+            var message = new MailMessage(SenderAddress, RecipientAddress)
             {
                 Subject = String.Format("BugReport {0} for {1}", report.ReportId, report.Assembly.FullName),
                 // An empty body, as Mono's SmtpClient cannot send a message without one.
