@@ -176,7 +176,7 @@ namespace Bribelia.StarterPack.Updater
         private void MainWindow_FormClosing(object sender, FormClosingEventArgs e)
         {
             if (SigStop ||
-                (MessageBox.Show(this, $"Update abbrechen?", "Bestätigung erforderlich", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes))
+                (MessageBox.Show(this, "Update abbrechen?", "Bestätigung erforderlich", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes))
             {
                 SigStop = true;
                 PendingFileOperations.Add(new PendingFileOperations.PendingFileDeleteOperation(Assembly.GetAssembly(typeof(MainWindow)).Location));

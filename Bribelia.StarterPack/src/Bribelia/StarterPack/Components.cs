@@ -479,8 +479,8 @@ namespace Bribelia.StarterPack {
 		}
 
 		private static int ImportRegistry(string filename, bool wow64 = false, bool trustedinstaller = false) {
-			using (var proc = new System.Diagnostics.Process {
-				StartInfo = new System.Diagnostics.ProcessStartInfo {
+			using (var proc = new Process {
+				StartInfo = new ProcessStartInfo {
 					WorkingDirectory = DataDir.FullName,
 					CreateNoWindow = true,
 					RedirectStandardError = true,
@@ -679,8 +679,6 @@ namespace Bribelia.StarterPack {
 									while ((cbRead = entr.Read(buffer, 0, buffer.Length)) > 0) {
 										dest.Write(buffer, 0, cbRead);
 									}
-
-									continue;
 								}
 							}
 						}
@@ -810,7 +808,7 @@ namespace Bribelia.StarterPack {
 			if (!progressCallback(0, 1)) return;
 			using (Process proc = new Process {
 				StartInfo = new ProcessStartInfo {
-					FileName = Path.Combine("reg"),
+					FileName = "reg",
 					Arguments = @"add HKEY_LOCAL_MACHINE\Software\Policies\Microsoft\Windows\NetCache /v Enabled /t REG_DWORD /d 1 /f",
 					UseShellExecute = true,
 					CreateNoWindow = true
@@ -826,7 +824,7 @@ namespace Bribelia.StarterPack {
 			if (!progressCallback(0, 1)) return;
 			using (Process proc = new Process {
 				StartInfo = new ProcessStartInfo {
-					FileName = Path.Combine("reg"),
+					FileName = "reg",
 					Arguments = @"add HKEY_LOCAL_MACHINE\Software\Policies\Microsoft\Windows\NetCache /v Enabled /t REG_DWORD /d 0 /f",
 					UseShellExecute = true,
 					CreateNoWindow = true
@@ -1253,13 +1251,13 @@ namespace Bribelia.StarterPack {
 					text = proc.StandardOutput.ReadLine();
 					if (text == null) {
 						if ((text = proc.StandardError.ReadToEnd()).Trim().Length > 0) {
-							throw new System.Exception("acroread.vbs: " + text.Trim());
+							throw new Exception("acroread.vbs: " + text.Trim());
 						}
 						proc.WaitForExit();
-						throw new System.Exception($"acroread.vbs failed with unknown error: {proc.ExitCode}");
+						throw new Exception($"acroread.vbs failed with unknown error: {proc.ExitCode}");
 					}
 					if (!text.StartsWith("+OK")) {
-						throw new System.Exception("acroread.vbs: " + text);
+						throw new Exception("acroread.vbs: " + text);
                     }
 					while ((text = proc.StandardOutput.ReadLine()) != null) {
 						if (text.Trim().Equals(".")) break;
@@ -1269,11 +1267,11 @@ namespace Bribelia.StarterPack {
 
 					proc.WaitForExit();
 					if (proc.ExitCode != 0) {
-                        throw new System.Exception(proc.StandardError.ReadToEnd());
+                        throw new Exception(proc.StandardError.ReadToEnd());
 					}
 				}
 
-				string file = Path.Combine(DataDir.FullName, $"AcroRdrDC_de_DE.exe");
+				string file = Path.Combine(DataDir.FullName, "AcroRdrDC_de_DE.exe");
                 foreach (var link in links) {
                     try {
 						WebDownloader.DownloadFile(link, file, progressCallback);
@@ -1282,7 +1280,7 @@ namespace Bribelia.StarterPack {
                 }
 
 				if (!File.Exists(file)) {
-					throw new System.Exception("Fehler beim Herunterladen von Acrobat Reader.");
+					throw new Exception("Fehler beim Herunterladen von Acrobat Reader.");
 				}
 
 				if (!progressCallback(1, 1)) return;
@@ -1290,7 +1288,7 @@ namespace Bribelia.StarterPack {
 					StartInfo = new ProcessStartInfo {
 						FileName = file,
 						UseShellExecute = false,
-						Arguments = $"/sALL /sl \"1031\" /msi EULA_ACCEPT=YES /qn",
+						Arguments = "/sALL /sl \"1031\" /msi EULA_ACCEPT=YES /qn",
 						CreateNoWindow = true
 					}
 				}) {
@@ -1413,7 +1411,7 @@ namespace Bribelia.StarterPack {
 
 		private static void IEHardenAdmin(Func<long, long, bool> progressCallback) {
 			if (!progressCallback(0, 1)) return;
-			ImportRegistry(new FileInfo(Path.Combine(DataDir.FullName, "IEHardenAdmin.reg")).FullName);
+			ImportRegistry(Path.Combine(DataDir.FullName, "IEHardenAdmin.reg"));
 			progressCallback(1, 1);
 		}
 
@@ -1561,7 +1559,7 @@ namespace Bribelia.StarterPack {
 					WaitForExit(proc, progressCallback);
 				}
 			} else {
-				throw new System.Exception("WireGuard wurde nicht erfolgreich heruntergeladen.");
+				throw new Exception("WireGuard wurde nicht erfolgreich heruntergeladen.");
             }
 			progressCallback(1, 1);
 		}
@@ -1614,7 +1612,7 @@ namespace Bribelia.StarterPack {
 					WaitForExit(proc, progressCallback);
 				}
 			} else {
-				throw new System.Exception("LANConfig wurde nicht erfolgreich heruntergeladen.");
+				throw new Exception("LANConfig wurde nicht erfolgreich heruntergeladen.");
             }
 			if (!progressCallback(0, 1)) return;
 			if (!string.IsNullOrEmpty(lanmonitorFilename)) {
@@ -1630,7 +1628,7 @@ namespace Bribelia.StarterPack {
 					WaitForExit(proc, progressCallback);
 				}
 			} else {
-				throw new System.Exception("LANMonitor wurde nicht erfolgreich heruntergeladen.");
+				throw new Exception("LANMonitor wurde nicht erfolgreich heruntergeladen.");
             }
 
 			progressCallback(1, 1);
@@ -1769,7 +1767,7 @@ namespace Bribelia.StarterPack {
 				using (Process proc = new Process {
 					StartInfo = new ProcessStartInfo {
 						FileName = "powershell.exe",
-						Arguments = $"-Command Get-AppxPackage -Name {"*Microsoft.OutlookForWindows*"} | Remove-ProvisionedAppxPackage -AllUsers -Online",
+						Arguments = "-Command Get-AppxPackage -Name *Microsoft.OutlookForWindows* | Remove-ProvisionedAppxPackage -AllUsers -Online",
 						CreateNoWindow = true,
 						UseShellExecute = false,
 					}
@@ -1781,7 +1779,7 @@ namespace Bribelia.StarterPack {
 				using (Process proc = new Process {
 					StartInfo = new ProcessStartInfo {
 						FileName = "powershell.exe",
-						Arguments = $"-Command Get-AppxPackage -Name {"*Microsoft.OutlookForWindows*"} | Remove-AppxPackage -AllUsers",
+						Arguments = "-Command Get-AppxPackage -Name *Microsoft.OutlookForWindows* | Remove-AppxPackage -AllUsers",
 						CreateNoWindow = true,
 						UseShellExecute = false,
 					}
@@ -1794,7 +1792,7 @@ namespace Bribelia.StarterPack {
 			using (Process proc = new Process {
 				StartInfo = new ProcessStartInfo {
 					FileName = "powershell.exe",
-					Arguments = $"-Command Get-AppxPackage -Name {"*Microsoft.OutlookForWindows*"} | Remove-AppxPackage",
+					Arguments = "-Command Get-AppxPackage -Name *Microsoft.OutlookForWindows* | Remove-AppxPackage",
 					CreateNoWindow = true,
 					UseShellExecute = false,
 				}
@@ -1859,7 +1857,7 @@ namespace Bribelia.StarterPack {
 				if (UACHelper.IsElevated) {
 					InstallNETCoreApp6(progressCallback);
                 } else {
-					throw new System.Exception("Microsoft.NETCore.App 6.x ist nicht installiert.");
+					throw new Exception("Microsoft.NETCore.App 6.x ist nicht installiert.");
                 }
 			}
 
@@ -1884,7 +1882,7 @@ namespace Bribelia.StarterPack {
 			} catch {}
 
 			if (!downloaded) {
-				throw new System.Exception("Fehler beim Herunterladen von RetroBar: Datei nicht gefunden.");
+				throw new Exception("Fehler beim Herunterladen von RetroBar: Datei nicht gefunden.");
 			}
 
 			#endregion

@@ -164,7 +164,7 @@ namespace Bribelia.StarterPack
                     // A missing key or a missing InstallTimestamp value triggers an elevated
                     // relaunch. Once both exist, an unelevated run continues in the current
                     // process.
-                    if (k == null || (k != null && k.GetValue("InstallTimestamp") == null))
+                    if (k == null || k.GetValue("InstallTimestamp") == null)
                     {
 
                         Process uproc = new Process();
@@ -202,7 +202,7 @@ namespace Bribelia.StarterPack
                     // wizard closes; 0 means it is present.
                     var k = RegistryEx.OpenKey(@"HKEY_LOCAL_MACHINE\SOFTWARE\Bribelia GmbH\Bribelia.StarterPack");
 
-                    if (k == null || (k != null && k.GetValue("InstallTimestamp") == null))
+                    if (k == null || k.GetValue("InstallTimestamp") == null)
                         Environment.Exit(1);
                     else
                         Environment.Exit(0);

@@ -116,17 +116,8 @@ namespace Bribelia.StarterPack
                             sb.AppendLine(l);
 
                             if (statusCallback != null)
-                            {
-                                try
-                                {
-                                    if (!statusCallback.Invoke(sb.Length, -1))
-                                        break;
-                                }
-                                catch (ArgumentOutOfRangeException)
-                                {
-                                    throw;
-                                }
-                            }
+                                if (!statusCallback.Invoke(sb.Length, -1))
+                                    break;
                         }
                     }
                 }

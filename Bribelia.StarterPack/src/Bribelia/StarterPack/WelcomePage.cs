@@ -133,7 +133,7 @@ namespace Bribelia.StarterPack
                                     rnd.GetBytes(dirnamebytes);
                                     // Each random byte picks one of 62 characters. For example,
                                     // byte 200 gives 200 % 62 = 14, which is 'o'.
-                                    tmpdirname = new string(dirnamebytes.Select(b => chars[(byte)(b % chars.Length)]).ToArray());
+                                    tmpdirname = new string(dirnamebytes.Select(b => chars[b % chars.Length]).ToArray());
                                 }
 
                                 td = new DirectoryInfo(Path.Combine(tmpdir, tmpdirname));
@@ -245,7 +245,7 @@ namespace Bribelia.StarterPack
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {
                     using (Stream fs = new FileStream(dlg.FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
-                    using (TextReader tr = new StreamReader(dlg.FileName))
+                    using (TextReader tr = new StreamReader(fs))
                     {
                         // Unchecks everything first, so the loaded file fully replaces the current
                         // selection.

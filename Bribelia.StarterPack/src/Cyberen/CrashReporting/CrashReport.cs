@@ -108,7 +108,7 @@ namespace Cyberen.CrashReporting
 			if (!String.IsNullOrEmpty(ExtraMessage)) {
 				XmlElement extraMessageElement = doc.CreateElement("Message");
 				root.AppendChild(extraMessageElement);
-				extraMessageElement.AppendChild(doc.CreateTextNode(ExtraMessage ?? ""));
+				extraMessageElement.AppendChild(doc.CreateTextNode(ExtraMessage));
 			}
 
 			// The XML is written to a string with doc.Save, so the output includes an XML

@@ -84,10 +84,8 @@ namespace Cyberen.CrashReporting
                     value.GetType().FullName.Equals("System.RuntimeType") ||
                     value.GetType().FullName.Equals("System.Reflection.RuntimeModule") ||
                     value.GetType().FullName.Equals("System.Reflection.RuntimeAssembly") ||
-                    value.GetType().FullName.Equals("System.Reflection.RuntimeTypeHandle") ||
+                    value.GetType().FullName.Equals("System.RuntimeTypeHandle") ||
                     value.GetType().FullName.Equals("System.Reflection.RuntimeMethodInfo") ||
-                    value.GetType().FullName.Equals("System.Reflection.RuntimeType") ||
-                    value.GetType().FullName.Equals("System.Reflection.RuntimeType") ||
                     max_depth == 0 ||
                     depth >= max_depth)
                         continue;
